@@ -1,0 +1,18 @@
+namespace Privatro.Brivinia
+{
+    /// <summary>
+    /// Language entry: code names the Translations folder, name is shown in the picker.
+    /// </summary>
+    [System.Serializable]
+    public struct Language
+    {
+        public string code;
+        public string name;
+
+        public Language(string m_code, string m_name)
+        {
+            this.code = m_code;
+            this.name = m_name;
+        }
+    }
+}
