@@ -13,13 +13,13 @@ namespace Privatro.Brivinia
 		/// Must run before Auth: Activate makes Play Games the Social platform that
 		/// Social.localUser goes through.
 		/// </summary>
-		public static void Initialize(bool debug)
+		public static void Initialize(bool debugLog)
 		{
 			var config = new PlayGamesClientConfiguration.Builder()
 										.Build();
 
 			PlayGamesPlatform.InitializeInstance(config);
-			PlayGamesPlatform.DebugLogEnabled = debug;
+			PlayGamesPlatform.DebugLogEnabled = debugLog;
 			PlayGamesPlatform.Activate();
 		}
 
