@@ -26,18 +26,19 @@ namespace Privatro.Brivinia {
             m_currentTime += Time.deltaTime;
 
             // Alpha rises from 0 to 1 over 0.5 s of accumulated time, so 0.25 s gives 0.5.
-            // SetColor calls this twice per frame, so each frame adds two deltas.
             float rate = m_currentTime / 0.5f;
             return rate;
         }
 
         private void SetColor () {
+            float rate = CurrentRate();
+
             Color imageColor = m_image.color;
-            imageColor.a = CurrentRate();
+            imageColor.a = rate;
             m_image.color = imageColor;
 
             Color textColor = text.color;
-            textColor.a = CurrentRate();
+            textColor.a = rate;
             text.color = textColor;
 
             // The time is reset so the next animate starts from transparent. Alpha can pass 1 on

@@ -103,10 +103,10 @@ namespace Privatro.Brivinia
 
                     if (states[index].disposable)
                     {
-                        // Removing the item shifts later states down while m_counter has already
-                        // moved past it. With states [A,B,C] and A disposable, the next tap plays
-                        // C, not B.
+                        // Removing the item shifts later states down, so the next tap plays the
+                        // one that takes its index. With states [A,B,C] and A disposable, that is B.
                         states.RemoveAt(index);
+                        m_counter = index;
 
                         return;
                     }

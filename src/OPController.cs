@@ -41,13 +41,14 @@ namespace Privatro.Brivinia
                         m_keys.Add(Options.Use.languages[i].name);
                     }
 
-                    m_currentIndex = 0;
-                    // Always starts on the first language and applies it, whatever was saved
-                    // before.
-                    Options.Use.SetLanguage(Options.Use.languages[0].code);
+                    // Starts on the saved language where the list holds it, else on the first,
+                    // and applies it.
+                    m_currentIndex = Options.Use.languages.FindIndex(language => language.code == Options.Use.saveData.currentLanguage);
+                    if (m_currentIndex < 0) m_currentIndex = 0;
+                    Options.Use.SetLanguage(Options.Use.languages[m_currentIndex].code);
 
-                    // Passing the index itself as the delta works only because it is 0 here.
-                    ChangeIndex(m_currentIndex);
+                    // A delta of 0 shows the current entry and sets the buttons at the ends.
+                    ChangeIndex(0);
 
                     break;
             }

@@ -24,7 +24,8 @@ namespace Privatro.Brivinia
 
         public void SetNewStatus(string questKey, string taskKey)
         {
-            Clear();
+            m_questText.text = Localization.Use.Translate("Quests", questKey);
+            m_taskText.text = Localization.Use.Translate("Quests", taskKey);
         }
 
         public void Clear()
