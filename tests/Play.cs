@@ -31,9 +31,10 @@ namespace Privatro.Brivinia.Tests
         }
 
         /// <summary>
-        /// A first start, or with a language a later one that saved it, then one frame.
+        /// A first start, or with a language a later one that saved it, then one frame. The extra
+        /// builder adds objects to scene 0, with their fields set before Awake.
         /// </summary>
-        public static void Start(string language = null, bool showAds = true)
+        public static void Start(string language = null, bool showAds = true, Action extra = null)
         {
             File.Delete(PlayerPrefs.filePath);
             PlayerPrefs.filePath = PlayerPrefs.filePath;
@@ -46,7 +47,12 @@ namespace Privatro.Brivinia.Tests
             PlayGamesPlatform.reportedProgress.Clear();
             RewardedAd.watchedToEnd = false;
 
-            Host.LoadScene(0);
+            Host.RegisterScene(1, () =>
+            {
+                SceneZero.Build();
+                extra?.Invoke();
+            });
+            Host.LoadScene(1);
             Host.Frame();
             log.Clear();
             errors.Clear();
