@@ -41,10 +41,6 @@ namespace Privatro.Brivinia {
                 return;
 
             LoadSupportTheDevelopersAd();
-            m_supportTheDevelopersAd.OnAdClosed += HandleRewardedAdClosed;
-            m_supportTheDevelopersAd.OnUserEarnedReward += HandleUserEarnedReward;
-            m_supportTheDevelopersAd.OnAdFailedToLoad += HandleRewardedAdFailedToLoad;
-            m_supportTheDevelopersAd.OnAdFailedToShow += HandleRewardedAdFailedToShow;
 
             LoadInterstitialAd();
             m_interstitialAd.OnAdClosed += HandleIntarsitialAdClosed;
@@ -87,6 +83,11 @@ namespace Privatro.Brivinia {
 
         private void LoadSupportTheDevelopersAd () {
             m_supportTheDevelopersAd = new RewardedAd(supportDevelopersAd);
+            // Each new ad needs the handlers, or its close never gives the camera back.
+            m_supportTheDevelopersAd.OnAdClosed += HandleRewardedAdClosed;
+            m_supportTheDevelopersAd.OnUserEarnedReward += HandleUserEarnedReward;
+            m_supportTheDevelopersAd.OnAdFailedToLoad += HandleRewardedAdFailedToLoad;
+            m_supportTheDevelopersAd.OnAdFailedToShow += HandleRewardedAdFailedToShow;
             m_supportTheDevelopersAd.LoadAd(new AdRequest.Builder().Build());
         }
 

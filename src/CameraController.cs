@@ -125,14 +125,13 @@ namespace Privatro.Brivinia {
                 }
 
                 if (isGreeting == false && string.IsNullOrEmpty(dialogueFile) == false) {
+                    // The "name/index" format selects a dialogue entry. "intro/3" starts
+                    // ("intro", 3). Without '/' or with a bad index, the file starts at 0.
+                    string[] dialogueInfo = dialogueFile.Split('/');
                     try {
-                        // The "name/index" format selects a dialogue entry. "intro/3" starts
-                        // ("intro", 3). Without '/' or with a non-number index, the whole string
-                        // starts at 0.
-                        string[] dialogueInfo = dialogueFile.Split('/');
                         DialogueManager.StartDialogue(dialogueInfo[0], int.Parse(dialogueInfo[1]));
                     } catch {
-                        DialogueManager.StartDialogue(dialogueFile, 0);
+                        DialogueManager.StartDialogue(dialogueInfo[0], 0);
                     }
                 }
 

@@ -46,6 +46,7 @@ namespace Privatro.Brivinia.Tests
             PlayGamesPlatform.signedInUserName = null;
             PlayGamesPlatform.reportedProgress.Clear();
             RewardedAd.watchedToEnd = false;
+            Host.SetPointer(false, Vector3.zero);
 
             Host.RegisterScene(1, () =>
             {
