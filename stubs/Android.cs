@@ -8,15 +8,15 @@ namespace UnityEngine
 {
     public class AndroidJavaObject
     {
+        protected readonly string className;
+        private readonly object[] args;
+        protected readonly List<(string method, object[] args)> calls = new List<(string, object[])>();
+
         public AndroidJavaObject(string className, params object[] args)
         {
             this.className = className;
             this.args = args;
         }
-
-        public string className { get; }
-        public object[] args { get; }
-        public List<(string method, object[] args)> calls { get; } = new List<(string, object[])>();
 
         public void Call(string methodName, params object[] args)
         {

@@ -9,7 +9,6 @@ namespace GoogleMobileAds.Common
 {
     public class AdErrorEventArgs : EventArgs
     {
-        public string Message { get; set; }
     }
 }
 
@@ -24,16 +23,7 @@ namespace GoogleMobileAds.Api
 
     public class AdSize
     {
-        public static readonly AdSize Banner = new AdSize(320, 50);
-
-        public AdSize(int width, int height)
-        {
-            Width = width;
-            Height = height;
-        }
-
-        public int Width { get; }
-        public int Height { get; }
+        public static readonly AdSize Banner = new AdSize();
     }
 
     public enum AdPosition
@@ -52,8 +42,6 @@ namespace GoogleMobileAds.Api
 
     public class Reward : EventArgs
     {
-        public string Type { get; set; }
-        public double Amount { get; set; }
     }
 
     public class BannerView
@@ -117,7 +105,7 @@ namespace GoogleMobileAds.Api
         {
             m_loaded = false;
             Debug.Log("Ad: rewarded ad shown");
-            if (watchedToEnd) OnUserEarnedReward?.Invoke(this, new Reward { Type = "support", Amount = 1 });
+            if (watchedToEnd) OnUserEarnedReward?.Invoke(this, new Reward());
             OnAdClosed?.Invoke(this, EventArgs.Empty);
         }
     }

@@ -13,7 +13,6 @@ namespace UnityEngine.SocialPlatforms
     public interface ILocalUser
     {
         string userName { get; }
-        bool authenticated { get; }
         void Authenticate(Action<bool> callback);
     }
 
@@ -44,7 +43,6 @@ namespace UnityEngine
         {
             public ILocalUser localUser => this;
             public string userName => string.Empty;
-            public bool authenticated => false;
             public void Authenticate(Action<bool> callback) => callback(false);
             public void ReportProgress(string achievementID, double progress, Action<bool> callback) => callback(false);
             public void ShowAchievementsUI() => Debug.Log("Social: no platform to show achievements");
@@ -84,7 +82,6 @@ namespace GooglePlayGames
 
         public ILocalUser localUser => this;
         public string userName => m_authenticated ? signedInUserName : string.Empty;
-        public bool authenticated => m_authenticated;
 
         public static void InitializeInstance(PlayGamesClientConfiguration configuration) => Instance = new PlayGamesPlatform();
 

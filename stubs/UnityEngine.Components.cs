@@ -96,7 +96,7 @@ namespace UnityEngine
         public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
 
         /// <summary>
-        /// True from Play until Stop, or until a clip that does not loop has run its length.
+        /// True from Play until a clip that does not loop has run its length.
         /// </summary>
         public bool isPlaying => m_playing && (loop || clip == null || Host.time - m_startTime < clip.length);
 
@@ -105,8 +105,6 @@ namespace UnityEngine
             m_playing = true;
             m_startTime = Host.time;
         }
-
-        public void Stop() => m_playing = false;
     }
 
     public class TextAsset : Object

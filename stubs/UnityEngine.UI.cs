@@ -30,7 +30,6 @@ namespace UnityEngine.Events
         private List<UnityAction> m_listeners = new List<UnityAction>();
 
         public void AddListener(UnityAction call) => m_listeners.Add(call);
-        public void RemoveListener(UnityAction call) => m_listeners.Remove(call);
         public void RemoveAllListeners() => m_listeners.Clear();
 
         public void Invoke()
@@ -75,22 +74,23 @@ namespace UnityEngine.UI
     }
 
     /// <summary>
-    /// Each character is half the font size wide and a line is the font size high; a line wider
-    /// than the rect's width, when it has one, wraps.
+    /// Each character is half the font size (14) wide and a line is the font size high; a line
+    /// wider than the rect's width, when it has one, wraps.
     /// </summary>
     public class Text : Graphic
     {
-        public string text { get; set; } = string.Empty;
-        public int fontSize { get; set; } = 14;
+        private const int FontSize = 14;
 
-        public float preferredWidth => Lines().Max(line => line.Length) * fontSize * 0.5f;
+        public string text { get; set; } = string.Empty;
+
+        public float preferredWidth => Lines().Max(line => line.Length) * FontSize * 0.5f;
 
         public float preferredHeight
         {
             get
             {
                 float width = rectTransform.sizeDelta.x;
-                return Lines().Sum(line => width > 0 ? Math.Max(1, (int)Math.Ceiling(line.Length * fontSize * 0.5f / width)) : 1) * fontSize;
+                return Lines().Sum(line => width > 0 ? Math.Max(1, (int)Math.Ceiling(line.Length * FontSize * 0.5f / width)) : 1) * FontSize;
             }
         }
 

@@ -127,7 +127,6 @@ namespace UnityEngine
 
         public Vector3 localPosition { get; set; }
         public Vector3 localScale { get; set; } = Vector3.one;
-        public int childCount => m_children.Count;
 
         // No rotation, and a parent's scale does not reach its children's world position.
         public Vector3 position
@@ -153,7 +152,6 @@ namespace UnityEngine
             if (worldPositionStays) position = world;
         }
 
-        public Transform GetChild(int index) => m_children[index];
         public IEnumerator GetEnumerator() => m_children.ToList().GetEnumerator();
 
         internal void ReplaceWith(Transform other)
@@ -317,7 +315,6 @@ namespace UnityEngine
         {
             Time.deltaTime = deltaTime;
             time += deltaTime;
-            Time.time = (float)time;
             s_frame++;
             Input.BeginFrame();
             s_inFrame = true;
