@@ -20,10 +20,6 @@ namespace Privatro.Brivinia.Tests
 
         private static SaveData Saved => Options.Use.saveData;
 
-        private static bool Active(string name) => Play.Get<GameObject>(name).activeSelf;
-
-        private static string[] Messages() => MessageArray.messages.Select(m => m.message).ToArray();
-
         /// <summary>
         /// The next start, without saving anything first.
         /// </summary>
@@ -161,7 +157,7 @@ namespace Privatro.Brivinia.Tests
         public void EachMenuPanelSwapsWithTheEpisodesAndTheDeveloperOnesNeedADeveloper()
         {
             Play.Start("en");
-            Assert.False(Active("Developer Options"));
+            Assert.False(Play.Active("Developer Options"));
             PlayGamesPlatform.signedInUserName = "dev_user_one";
             Manager.Use.ShowAchievementsList();
             Host.Frame();
@@ -171,11 +167,11 @@ namespace Privatro.Brivinia.Tests
             foreach (var (button, panel) in new[] { ("Options", "Options Panel"), ("Developer Options", "Developer Options Panel"), ("Support", "Support Panel") })
             {
                 Play.Tap(button);
-                Assert.True(Active(panel));
-                Assert.False(Active("Episodes"));
+                Assert.True(Play.Active(panel));
+                Assert.False(Play.Active("Episodes"));
                 Play.Tap($"{button} Back");
-                Assert.False(Active(panel));
-                Assert.True(Active("Episodes"));
+                Assert.False(Play.Active(panel));
+                Assert.True(Play.Active("Episodes"));
             }
             Assert.Equal(Vector2.zero, Play.Get<RectTransform>("Options Content").anchoredPosition);
             Assert.Equal(Vector2.zero, Play.Get<RectTransform>("Developer Options Content").anchoredPosition);
@@ -201,9 +197,9 @@ namespace Privatro.Brivinia.Tests
 
             Play.Start("en", extra: () => PurchaseManager.CompletePurchase("support_coffee_nc", false));
             Assert.False(Saved.showAds);
-            Assert.False(Active("View Ad"));
-            Assert.False(Active("Coffee Support"));
-            Assert.True(Active("Pizza Support"));
+            Assert.False(Play.Active("View Ad"));
+            Assert.False(Play.Active("Coffee Support"));
+            Assert.True(Play.Active("Pizza Support"));
         }
 
         [Fact]
@@ -212,8 +208,8 @@ namespace Privatro.Brivinia.Tests
             Play.Start("en");
             Buy("support_pizza_nc", "Thanks for the pizza! It keeps us going.", "Ads are turned off", Thanks);
             Assert.False(Saved.showAds);
-            Assert.False(Active("View Ad"));
-            Assert.False(Active("Pizza Support"));
+            Assert.False(Play.Active("View Ad"));
+            Assert.False(Play.Active("Pizza Support"));
             Assert.Contains("Vibrate", Play.log);
 
             Buy("support_fast_food_nc", "Thanks for the fast food! Much appreciated.", Thanks);
@@ -230,7 +226,7 @@ namespace Privatro.Brivinia.Tests
         {
             MessageArray.messages.Clear();
             PurchaseManager.CompletePurchase(id, !id.EndsWith("_nc"));
-            Assert.Equal(messages, Messages());
+            Assert.Equal(messages, Play.Messages());
         }
 
         [Fact]
@@ -258,7 +254,7 @@ namespace Privatro.Brivinia.Tests
             {
                 MessageArray.messages.Clear();
                 ShowAd(AdsManager.Use.ShowSupportTheDevelopersAd);
-                Assert.Equal(new[] { "Thanks so much for watching the ad!" }, Messages());
+                Assert.Equal(new[] { "Thanks so much for watching the ad!" }, Play.Messages());
             }
         }
 
@@ -298,7 +294,7 @@ namespace Privatro.Brivinia.Tests
             Restart();
             Assert.True(Manager.Use.isLoggedInGooglePlayGames);
             Assert.True(Manager.Use.isDevelopmentMode);
-            Assert.True(Active("Developer Options"));
+            Assert.True(Play.Active("Developer Options"));
         }
 
         [Fact]

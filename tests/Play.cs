@@ -83,6 +83,10 @@ namespace Privatro.Brivinia.Tests
 
         public static string Text(string name) => Get<Text>(name).text;
 
+        public static bool Active(string name) => Get<GameObject>(name).activeSelf;
+
+        public static string[] Messages() => MessageArray.messages.Select(m => m.message).ToArray();
+
         public static T Field<T>(object target, string name) => (T)FieldInfo(target.GetType(), name).GetValue(target);
 
         public static void Static(Type type, string name, object value)

@@ -56,9 +56,7 @@ namespace Privatro.Brivinia.Tests
 
         private static List<Characters.CharactersOnLoad> OnLoad(string field) => F<Characters>(field).charactersOnLoad;
 
-        private static string[] Messages() => MessageArray.messages.Select(m => m.message).ToArray();
-
-        private static bool Shown(string message) => Messages().Concat(Resources.FindObjectsOfTypeAll<MessageBlock>().Select(b => b.message)).Contains(message);
+        private static bool Shown(string message) => Play.Messages().Concat(Resources.FindObjectsOfTypeAll<MessageBlock>().Select(b => b.message)).Contains(message);
 
         private static string[] Triggers() => Manager.Use.locationTriggers.Select(t => $"{t.location.name} {t.questName} {t.value}").ToArray();
 
@@ -81,13 +79,13 @@ namespace Privatro.Brivinia.Tests
             var names = new[] { "Map", "Aftermath", "TutorialIntroduction", "FreshAir", "Nobody" };
             foreach (var (name, step) in names.Zip(new[] { 9, 4, 3, 10, 1 })) QuestManager.SetQuestStatus(name, step);
             Assert.Equal(new[] { 0, 4, 3, 10, 0 }, names.Select(QuestManager.GetCurrentValue));
-            Assert.Equal(new[] { "You received the map", "Quest started: Fresh Air" }, Messages());
+            Assert.Equal(new[] { "You received the map", "Quest started: Fresh Air" }, Play.Messages());
 
             MessageArray.messages.Clear();
             foreach (var (name, steps) in names.Skip(1).Zip(new[] { new[] { 0, 2 }, new[] { 5 }, new[] { 10, 11 }, new[] { 5 } })) QuestManager.SetQuestStatusOnLoad(name, steps);
             Assert.Equal(new[] { 2, 3, 11 }, names.Skip(1).Take(3).Select(QuestManager.GetCurrentValue));
             Assert.True(F<Transitions>("m_fromBasementToLounge").dialogueFile == "" && !DialogueManager.isActive);
-            Assert.Equal(new[] { "Quest started: Aftermath" }, Messages());
+            Assert.Equal(new[] { "Quest started: Aftermath" }, Play.Messages());
         }
 
         [Fact]
@@ -139,7 +137,7 @@ namespace Privatro.Brivinia.Tests
 
             ui.SetActive(true);
             QuestFreshAir.Use.SetQuestStatus(37);
-            Assert.Equal(new[] { "Quest completed: Fresh Air" }, Messages());
+            Assert.Equal(new[] { "Quest completed: Fresh Air" }, Play.Messages());
             Assert.False(F<Button>("m_interactiveObjectKettle").interactable || Cam.accessToMoveCamera);
             Play.Seconds(1.1f);
             Assert.True(!ui.activeSelf && Skin("m_ricardo", "smoking"));
@@ -168,7 +166,7 @@ namespace Privatro.Brivinia.Tests
             Assert.Equal(jane, lounge[2].character);
             Said("Emmett", 26);
             QuestAftermath.Use.SetQuestStatus(2);
-            Assert.Equal(new[] { "Quest started: Aftermath" }, Messages());
+            Assert.Equal(new[] { "Quest started: Aftermath" }, Play.Messages());
 
             Play.Seconds(2);
             QuestAftermath.Use.SetQuestStatus(3);
@@ -183,7 +181,7 @@ namespace Privatro.Brivinia.Tests
             QuestAftermath.Use.SetQuestStatus(-1);
             Said("Jane", 10);
             Assert.Equal((-1, 10), (QuestAftermath.questValue, F<DialogueTrigger>("m_janeDialogue").node));
-            Assert.Equal(new[] { "Quest completed: Aftermath" }, Messages());
+            Assert.Equal(new[] { "Quest completed: Aftermath" }, Play.Messages());
         }
 
         [Fact]
@@ -195,7 +193,7 @@ namespace Privatro.Brivinia.Tests
             SceneZero.Set(QuestMap.Use, ("m_daltonRanch", ranch), ("m_daltonRanchoCharacters", onRanch));
             chest.m_questName = "Map";
             QuestMap.Use.SetQuestStatus(2);
-            Assert.Equal(new[] { "Quest started: The Map" }, Messages());
+            Assert.Equal(new[] { "Quest started: The Map" }, Play.Messages());
             QuestMap.Use.SetQuestStatus(5);
             Said("Ricardo", 11);
             Assert.Single(OnLoad("m_bedroomCharacters"));
@@ -205,11 +203,11 @@ namespace Privatro.Brivinia.Tests
             chest.Action();
             Assert.Equal(8, QuestMap.questValue);
             Said("Ricardo", 12);
-            Assert.Contains("You took the map", Messages());
+            Assert.Contains("You took the map", Play.Messages());
 
             MessageArray.messages.Clear();
             QuestMap.Use.SetQuestStatus(10);
-            Assert.Equal(new[] { "You took the map after watching an ad" }, Messages());
+            Assert.Equal(new[] { "You took the map after watching an ad" }, Play.Messages());
             Play.Seconds(1.9f);
             Assert.False(Shown("Quest completed: The Map"));
             Play.Seconds(0.2f);

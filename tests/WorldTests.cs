@@ -69,8 +69,6 @@ namespace Privatro.Brivinia.Tests
 
         private static AudioSource Track(string kind) => Assert.Single(Sources($"Silence ({kind} Track)"));
 
-        private static bool Active(string name) => Play.Get<GameObject>(name).activeSelf;
-
         [Theory]
         [InlineData(true)]
         [InlineData(false)]
@@ -82,7 +80,7 @@ namespace Privatro.Brivinia.Tests
             Play.Tap("Tutorial Episode");
             Play.Seconds(2.1f);
             Assert.Equal(Tutorial, Game.currentLocation);
-            Assert.True(Active("Title Card"));
+            Assert.True(Play.Active("Title Card"));
             Assert.Equal("Episode 0", Play.Text("Episode Title"));
             Assert.StartsWith(Play.Text("Episode Name"), "Introduction");
             Assert.Equal(!animated, Play.Text("Episode Name") == "Introduction");
@@ -90,7 +88,7 @@ namespace Privatro.Brivinia.Tests
 
             Play.Seconds(4.4f);
             Assert.True(DialogueManager.isActive);
-            Assert.False(Active("Title Card"));
+            Assert.False(Play.Active("Title Card"));
 
             Play.Seconds(2);
             Assert.Equal(Howdy, Line);
@@ -117,7 +115,7 @@ namespace Privatro.Brivinia.Tests
             Assert.Equal(0.5f, Track("Music").volume, 1);
             Assert.Equal(0.4f, Track("Ambient").volume, 1);
             Assert.Equal("If you want to talk to me, just tap on me.", Line);
-            Assert.True(Active("Interface Exit"));
+            Assert.True(Play.Active("Interface Exit"));
             var exit = Game.interfaceTrainsitionParameters;
             Assert.Equal((true, Tutorial, "Tutorial", "Locked"), (exit.unlocked, exit.toLocation, exit.dialogueFile, exit.lockedMessageID));
 
@@ -127,7 +125,7 @@ namespace Privatro.Brivinia.Tests
             Assert.Equal(Tutorial, Game.currentLocation);
             Assert.False(Track("Music").loop);
             Assert.Equal(Howdy, Line);
-            Assert.False(Active("Interface Exit"));
+            Assert.False(Play.Active("Interface Exit"));
         }
 
         [Fact]
@@ -361,7 +359,7 @@ namespace Privatro.Brivinia.Tests
 
             Play.Tap("Menu Button");
             Assert.True(Game.pause);
-            Assert.True(Active("Pause Menu") && !Active("Player Interface"));
+            Assert.True(Play.Active("Pause Menu") && !Play.Active("Player Interface"));
             Point(960);
             Point(1440);
             Assert.Equal(0f, X);
@@ -369,7 +367,7 @@ namespace Privatro.Brivinia.Tests
 
             Play.Tap("Resume");
             Assert.False(Game.pause);
-            Assert.True(Active("Player Interface") && !Active("Pause Menu"));
+            Assert.True(Play.Active("Player Interface") && !Play.Active("Pause Menu"));
             Point(960);
             Point(1440);
             Assert.True(X < 0);
@@ -392,7 +390,7 @@ namespace Privatro.Brivinia.Tests
 
             Play.Tap("Menu Button");
             Play.Tap("Main Menu");
-            Assert.False(Active("Pause Menu"));
+            Assert.False(Play.Active("Pause Menu"));
             if (showAds)
             {
                 Assert.Equal("I'll head back to the menu. Watching an ad there supports the developers.", Line);
