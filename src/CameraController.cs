@@ -57,7 +57,7 @@ namespace Privatro.Brivinia {
                     SoundManager.PlayMusic("Silence", false, 1);
                 
                 if (location.ambientSound != null)
-                    SoundManager.PlayAmbient(location.ambientSound.name, true, location.ambientVolume);
+                    SoundManager.PlayAmbient(location.ambientSound.name, true, location.ambientVolume, location.ambientPitch);
                 else
                     SoundManager.PlayAmbient("Silence", false, 1, 1);
             }
@@ -189,7 +189,7 @@ namespace Privatro.Brivinia {
                 SoundManager.PlayMusic("Silence", false, 1);
 
             if (location.ambientSound != null)
-                SoundManager.PlayAmbient(location.ambientSound.name, true, location.ambientVolume);
+                SoundManager.PlayAmbient(location.ambientSound.name, true, location.ambientVolume, location.ambientPitch);
             else
                 SoundManager.PlayAmbient("Silence", false, 1, 1);
             

@@ -137,6 +137,12 @@ namespace Privatro.Brivinia
             CheckPurchasingNonConsumableProducts();
         }
 
+        private void OnDestroy()
+        {
+            PurchaseManager.OnPurchaseConsumable -= PurchaseManager_OnPurchaseConsumable;
+            PurchaseManager.OnPurchaseNonConsumable -= PurchaseManager_OnPurchaseNonConsumable;
+        }
+
         private void CheckPurchasingNonConsumableProducts()
         {
             try

@@ -589,6 +589,7 @@ namespace UnityEngine
                 if (component is MonoBehaviour b)
                 {
                     Sleep(b);
+                    if (b.m_awoken) Call(b, "OnDestroy");
                     s_behaviours.Remove(b);
                 }
                 component.gameObject.m_components.Remove(component);
@@ -600,8 +601,14 @@ namespace UnityEngine
             }
         }
 
+        // OnDestroy goes to the behaviours that have woken, as in the engine.
         private static void Kill(GameObject gameObject)
         {
+            if (gameObject.m_destroyed) return;
+            foreach (var component in gameObject.m_components.ToList())
+            {
+                if (component is MonoBehaviour b && b.m_awoken) Call(b, "OnDestroy");
+            }
             gameObject.m_destroyed = true;
             foreach (var component in gameObject.m_components) component.m_destroyed = true;
             foreach (Transform child in gameObject.transform) Kill(child.gameObject);

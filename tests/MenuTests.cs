@@ -205,7 +205,10 @@ namespace Privatro.Brivinia.Tests
         [Fact]
         public void EachDonationTierThanksByItsRulesAndAConsumableOnlyThanks()
         {
+            // After a return to the menu, only the new scene's Manager hears a purchase.
             Play.Start("en");
+            Manager.Use.LoadScene(0);
+            Host.Frame();
             Buy("support_pizza_nc", "Thanks for the pizza! It keeps us going.", "Ads are turned off", Thanks);
             Assert.False(Saved.showAds);
             Assert.False(Play.Active("View Ad"));

@@ -98,15 +98,21 @@ namespace Privatro.Brivinia.Tests
         [Fact]
         public void TheMenuLoadsSilentThenALocationLoopsItsTracksStartsItsDialogueAndSetsTheInterfaceExit()
         {
-            Begin();
+            Begin(() =>
+            {
+                var menu = Play.Get<Location>("Menu");
+                (menu.ambientSound, menu.ambientPitch) = (Resources.Load<AudioClip>("Audio/Ambient/Silence"), 0.8f);
+            });
             Assert.Equal(Game.menu, Game.currentLocation);
             Assert.False(Camera.accessToMoveCamera);
-            Assert.False(Track("Music").loop || Track("Ambient").loop);
+            Assert.False(Track("Music").loop);
+            Assert.Equal((true, 0.8f), (Track("Ambient").loop, Track("Ambient").pitch));
 
             Barn.ambientMusic = Resources.Load<AudioClip>("Audio/Music/Silence");
             Barn.musicVolume = 0.5f;
             Barn.ambientSound = Resources.Load<AudioClip>("Audio/Ambient/Silence");
             Barn.ambientVolume = 0.4f;
+            Barn.ambientPitch = 0.9f;
             (Barn.dialogueFile, Barn.unlocked, Barn.lockedMessageID) = ("Tutorial", true, "Locked");
             ToBarn("Tutorial/7");
 
@@ -114,6 +120,7 @@ namespace Privatro.Brivinia.Tests
             Assert.True(Track("Music").loop && Track("Ambient").loop);
             Assert.Equal(0.5f, Track("Music").volume, 1);
             Assert.Equal(0.4f, Track("Ambient").volume, 1);
+            Assert.Equal(0.9f, Track("Ambient").pitch);
             Assert.Equal("If you want to talk to me, just tap on me.", Line);
             Assert.True(Play.Active("Interface Exit"));
             var exit = Game.interfaceTrainsitionParameters;
