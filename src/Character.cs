@@ -83,6 +83,7 @@ namespace Privatro.Brivinia {
                         StartCoroutine(ResetSkinWithFader(skins[i].gameObject));
                     else
                         StartCoroutine(ResetSkinWithoutFader(skins[i].gameObject));
+                    m_currentAnimation = skins[i].startAnimation;
                 }
             }
         }

@@ -25,6 +25,7 @@ namespace Privatro.Brivinia
         [SerializeField] private Location m_fromBarnToDaltonRancho;
 
         private static int m_value;
+        private bool m_load;
 
         public static QuestAftermath Use
         {
@@ -63,15 +64,16 @@ namespace Privatro.Brivinia
         public void SetQuestStatus(int value, bool load = false)
         {
             m_value = value;
+            m_load = load;
 
             // -1 marks the quest as finished: it starts Jane's closing dialogue, points her
             // trigger at node 10 and shows the completed message before the negative-value return
-            // below.
+            // below. On load only the trigger's node is restored.
             if (m_value == -1)
             {
-                DialogueManager.StartDialogue("Jane", 10);
+                if (!load) DialogueManager.StartDialogue("Jane", 10);
                 m_janeDialogue.node = 10;
-                CompleteQuest();
+                if (!load) CompleteQuest();
             }
 
             if (m_value < 0) return;
@@ -88,11 +90,19 @@ namespace Privatro.Brivinia
                     m_loungeChair.SetActive(false);
                     break;
                 case 1:
+                    // On load Jane is added at once, with no fade or dialogue, before step 3 edits
+                    // the lounge list.
+                    if (load)
+                    {
+                        ShowJane();
+                        break;
+                    }
                     Fader.DarkenAndAnDarken(2, Color.black);
                     // Jane is added halfway through the two-second fade, while the screen is dark.
                     Invoke("ShowJane", 1);
                     break;
                 case 2:
+                    if (load) break;
                     MessageArray.messages.Add(new MessageArray.Message(string.Format("{0}{1}", Localization.Use.Translate("Quests", "Quest_Started"), Localization.Use.Translate("Quests", "Quest_Aftermath")), 5));
                     SoundManager.PlaySound("Start Quest", 1);
                     break;
@@ -106,6 +116,11 @@ namespace Privatro.Brivinia
                     // holds at least two entries, otherwise RemoveAt throws.
                     m_loungeCharacters.charactersOnLoad.RemoveAt(1);
                     m_emmett.SetAnimator("set_idle_mug_sit", false, "idle");
+                    if (load)
+                    {
+                        HideMarkus();
+                        break;
+                    }
                     Fader.DarkenAndAnDarken(2, Color.black);
                     Invoke("HideMarkus", 1);
                     break;
@@ -119,9 +134,10 @@ namespace Privatro.Brivinia
         private void HideMarkus()
         {
             // Same index rule as in step 3: the barn list must still have a second entry when this
-            // runs one second after the fade starts.
+            // runs, one second after the fade starts or at once on load.
             m_barnCharacters.charactersOnLoad.RemoveAt(1);
-            m_markus.ResetSkin("Bandit");
+            if (m_load) m_markus.ResetSkinWithoutFader("Bandit");
+            else m_markus.ResetSkin("Bandit");
             m_emmett.SetAnimator("set_sit", true, "sit");
 
             Characters.CharactersOnLoad emmettOnLoad = new Characters.CharactersOnLoad();
@@ -133,7 +149,7 @@ namespace Privatro.Brivinia
 
             // The location is reloaded so the changed on-load lists take effect at once.
             Manager.Use.ReloadCurrentLocation();
-            DialogueManager.StartDialogue("Ricardo", 9);
+            if (!m_load) DialogueManager.StartDialogue("Ricardo", 9);
         }
 
         private void ShowJane()
@@ -146,7 +162,7 @@ namespace Privatro.Brivinia
             m_loungeCharacters.charactersOnLoad.Add(janeOnLoad);
 
             Manager.Use.ReloadCurrentLocation();
-            DialogueManager.StartDialogue("Emmett", 26);
+            if (!m_load) DialogueManager.StartDialogue("Emmett", 26);
         }
     }
 }

@@ -73,7 +73,7 @@ namespace Privatro.Brivinia
         {
             m_value = value;
 
-            if (m_value == -1) CompleteQuest();
+            if (m_value == -1 && !load) CompleteQuest();
 
             if (m_value < 0) return;
 

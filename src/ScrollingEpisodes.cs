@@ -90,8 +90,8 @@ namespace Privatro.Brivinia
                     m_scrollRect.inertia = false;
                 }
 
-                // Snapping also runs during a drag whenever the speed exceeds the range.
-                if(!m_isScrolling || inertiaValue > m_inertiaRange)
+                // Snapping waits until the list is let go and has slowed under the range.
+                if(!m_isScrolling && inertiaValue < m_inertiaRange)
                 {
                     m_position.x = Mathf.SmoothStep(m_rectTransform.anchoredPosition.x, m_episodesPosition[m_currentEpisodeID].x, m_speedOfBinding * Time.deltaTime);
                     // Only x of m_position is ever written, so each snap sets y to 0.

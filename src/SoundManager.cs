@@ -218,6 +218,12 @@ namespace Privatro.Brivinia
                 yield break;
             }
 
+            // A track still fading out from an earlier change would lose its only reference.
+            if (m_lastMusicSource != null)
+            {
+                Destroy(m_lastMusicSource.gameObject);
+            }
+
             // The track that was playing becomes the one Attenuation fades out, and it must be
             // captured before m_currentMusicSource is replaced.
             m_lastMusicSource = m_currentMusicSource;
@@ -290,6 +296,12 @@ namespace Privatro.Brivinia
             if (clip == null)
             {
                 yield break;
+            }
+
+            // A track still fading out from an earlier change would lose its only reference.
+            if (m_lastAmbientSource != null)
+            {
+                Destroy(m_lastAmbientSource.gameObject);
             }
 
             // The same crossfade hand-off as for music, with m_ambientVolume as the target.

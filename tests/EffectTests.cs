@@ -75,6 +75,8 @@ namespace Privatro.Brivinia.Tests
                 scroll.velocity = new Vector2(speed, 0);
                 Host.Frame();
                 Assert.Equal(kept, scroll.inertia);
+                // It snaps only once let go and slower than the range.
+                Assert.Equal(speed < 100 && !dragged, content.anchoredPosition.x != x);
             }
         }
 

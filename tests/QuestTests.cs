@@ -29,7 +29,7 @@ namespace Privatro.Brivinia.Tests
                 foreach (var type in quests)
                 {
                     s_quest = new GameObject(type.Name).AddComponent(type);
-                    foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) field.SetValue(s_quest, New(field.FieldType, field.Name));
+                    foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).Where(f => f.IsDefined(typeof(SerializeField)))) field.SetValue(s_quest, New(field.FieldType, field.Name));
                 }
             });
             Options.Use.saveData.animatedDialogues = false;
@@ -81,11 +81,15 @@ namespace Privatro.Brivinia.Tests
             Assert.Equal(new[] { 0, 4, 3, 10, 0 }, names.Select(QuestManager.GetCurrentValue));
             Assert.Equal(new[] { "You received the map", "Quest started: Fresh Air" }, Play.Messages());
 
+            Play.Seconds(2.1f);
             MessageArray.messages.Clear();
-            foreach (var (name, steps) in names.Skip(1).Zip(new[] { new[] { 0, 2 }, new[] { 5 }, new[] { 10, 11 }, new[] { 5 } })) QuestManager.SetQuestStatusOnLoad(name, steps);
-            Assert.Equal(new[] { 2, 3, 11 }, names.Skip(1).Take(3).Select(QuestManager.GetCurrentValue));
-            Assert.True(F<Transitions>("m_fromBasementToLounge").dialogueFile == "" && !DialogueManager.isActive);
-            Assert.Equal(new[] { "Quest started: Aftermath" }, Play.Messages());
+            foreach (var (name, steps) in names.Skip(1).Zip(new[] { new[] { 0, 1, 2, 3, -1 }, new[] { 5 }, new[] { 10, 11 }, new[] { 5 } })) QuestManager.SetQuestStatusOnLoad(name, steps);
+            Assert.Equal(new[] { -1, 3, 11 }, names.Skip(1).Take(3).Select(QuestManager.GetCurrentValue));
+            Assert.Equal(("", false, true), (F<Transitions>("m_fromBasementToLounge").dialogueFile, DialogueManager.isActive, Fader.screenClear));
+            Assert.Empty(Play.Messages());
+            // Aftermath's world changes come back at once: Jane stays in the lounge, Jane's trigger ends.
+            var aftermath = QuestAftermath.Use;
+            Assert.Equal((Play.Field<Character>(aftermath, "m_jane"), 10), (Play.Field<Characters>(aftermath, "m_loungeCharacters").charactersOnLoad[1].character, Play.Field<DialogueTrigger>(aftermath, "m_janeDialogue").node));
         }
 
         [Fact]

@@ -303,8 +303,8 @@ namespace Privatro.Brivinia.Tests
             foreach (var kind in new[] { "Music", "Ambient" })
             {
                 var old = Track(kind);
-                if (kind == "Music") SoundManager.PlayMusic("Silence", true, 0.8f);
-                else SoundManager.PlayAmbient("Silence", true, 0.8f, 0.9f);
+                Action play = () => { if (kind == "Music") SoundManager.PlayMusic("Silence", true, 0.8f); else SoundManager.PlayAmbient("Silence", true, 0.8f, 0.9f); };
+                play();
 
                 var tracks = Sources($"Silence ({kind} Track)");
                 Assert.Equal(2, tracks.Length);
@@ -323,6 +323,12 @@ namespace Privatro.Brivinia.Tests
                 Play.Seconds(1);
                 Assert.Same(fresh, Track(kind));
                 Assert.Equal(kind == "Music" ? 1f : 0.9f, fresh.pitch);
+
+                // A track played during a fade sends the one still fading out at once.
+                play();
+                play();
+                Host.Frame();
+                Assert.False(fresh);
             }
         }
 
@@ -436,10 +442,10 @@ namespace Privatro.Brivinia.Tests
             var shirt = ricardo.currentSkin;
             var animator = shirt.GetComponent<Animator>();
             (bool, bool) Bools() => (animator.GetBool("idle"), animator.GetBool("idle_speak"));
-            var coat = new GameObject("Ricardo Coat");
+            var coat = new GameObject("Ricardo Coat", typeof(Animator));
             coat.transform.SetParent(ricardo.transform);
             coat.SetActive(false);
-            ricardo.skins.Add(new Character.Skin { skinName = "Coat", gameObject = coat, startAnimation = "walk" });
+            ricardo.skins.Add(new Character.Skin { skinName = "Coat", gameObject = coat, startAnimation = "walk", allSkinAnimationsWithSpeak = new[] { new Character.AnimationState { name = "walk", hasSpeak = true } } });
 
             ricardo.ResetSkin("Coat");
             Play.Seconds(0.25f);
@@ -448,6 +454,9 @@ namespace Privatro.Brivinia.Tests
             Play.Seconds(0.3f);
             Assert.Same(coat, ricardo.currentSkin);
             Assert.False(shirt.activeSelf);
+            ricardo.EnableSpeak();
+            Assert.True(coat.GetComponent<Animator>().GetBool("walk_speak"));
+            ricardo.DisableSpeak();
             Play.Seconds(0.6f);
             Assert.True(Fader.screenClear);
 
