@@ -89,8 +89,8 @@ namespace Privatro.Brivinia {
                 accessToSwapLocations = false;
                 AdsManager.Use.ShowSupportTheDevelopersAd();
 
-                foreach (MessageBlock manager in FindObjectsOfType<MessageBlock>()) {
-                    manager.Fade();
+                foreach (MessageBlock block in FindObjectsOfType<MessageBlock>()) {
+                    block.Fade();
                 }
 
                 yield return new WaitForSeconds(0.5f);

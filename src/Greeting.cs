@@ -35,13 +35,13 @@ namespace Privatro.Brivinia
 
 		public void ShowGreetingWindow(bool show)
 		{
-			StartCoroutine(HideGreetingWindow(show));
+			StartCoroutine(SetGreetingWindowState(show));
 		}
 
 		/// <summary>
 		/// show true displays the greeting and hides the episodes.
 		/// </summary>
-		IEnumerator HideGreetingWindow(bool show)
+		IEnumerator SetGreetingWindowState(bool show)
 		{
 			Fader.Darken(1f);
 			// Waits out the 1s fade so the windows swap while the screen is covered, then fades

@@ -68,7 +68,7 @@ namespace Privatro.Brivinia
                 // m_counter 5, index becomes 2.
                 try
                 {
-                    var m_temp = states[m_counter].ID;
+                    _ = states[m_counter].ID;
 
                     index = m_counter;
                 }

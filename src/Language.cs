@@ -9,10 +9,10 @@ namespace Privatro.Brivinia
         public string code;
         public string name;
 
-        public Language(string m_code, string m_name)
+        public Language(string code, string name)
         {
-            this.code = m_code;
-            this.name = m_name;
+            this.code = code;
+            this.name = name;
         }
     }
 }

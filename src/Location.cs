@@ -13,11 +13,11 @@ namespace Privatro.Brivinia
         public string questName;
         public int value;
 
-        public LocationTrigger(Location m_location, string m_questName, int m_value)
+        public LocationTrigger(Location location, string questName, int value)
         {
-            location = m_location;
-            questName = m_questName;
-            value = m_value;
+            this.location = location;
+            this.questName = questName;
+            this.value = value;
         }
     }
 

@@ -21,7 +21,7 @@ namespace Privatro.Brivinia
         [SerializeField] private float m_shift;
         [SerializeField] private bool m_moveUp;
         private float m_currentTimeout;
-        private RectTransform[] m_temp;
+        private RectTransform[] m_blocks;
         private RectTransform m_clone;
         private static MessageArray m_instance;
         [System.Serializable]
@@ -30,10 +30,10 @@ namespace Privatro.Brivinia
             public string message;
             public float lifeTime;
 
-            public Message(string m_message, float m_lifeTime)
+            public Message(string message, float lifeTime)
             {
-                message = m_message;
-                lifeTime = m_lifeTime;
+                this.message = message;
+                this.lifeTime = lifeTime;
             }
         }
         #endregion
@@ -65,7 +65,7 @@ namespace Privatro.Brivinia
 
             m_messageBlock.gameObject.SetActive(false);
             messages = new List<Message>();
-            m_temp = new RectTransform[m_blocksCount];
+            m_blocks = new RectTransform[m_blocksCount];
             m_currentTimeout = m_timeout;
         }
 
@@ -111,9 +111,9 @@ namespace Privatro.Brivinia
 
             if (m_blocksCount > 1)
             {
-                for (int i = 0; i < m_temp.Length; i += 1)
+                for (int i = 0; i < m_blocks.Length; i += 1)
                 {
-                    if (m_temp[i])
+                    if (m_blocks[i])
                     {
                         Vector3 shiftPosition;
 
@@ -121,32 +121,32 @@ namespace Privatro.Brivinia
                         {
                             // Older blocks move by the new block's height plus m_shift, so the
                             // newest one takes the base position.
-                            shiftPosition = new Vector3(m_temp[i].anchoredPosition.x, m_temp[i].anchoredPosition.y + messageClone.sizeDelta.y + m_shift, 0);
+                            shiftPosition = new Vector3(m_blocks[i].anchoredPosition.x, m_blocks[i].anchoredPosition.y + messageClone.sizeDelta.y + m_shift, 0);
                         }
                         else
                         {
-                            shiftPosition = new Vector3(m_temp[i].anchoredPosition.x, m_temp[i].anchoredPosition.y - messageClone.sizeDelta.y - m_shift, 0);
+                            shiftPosition = new Vector3(m_blocks[i].anchoredPosition.x, m_blocks[i].anchoredPosition.y - messageClone.sizeDelta.y - m_shift, 0);
                         }
 
-                        m_temp[i].anchoredPosition = shiftPosition;
+                        m_blocks[i].anchoredPosition = shiftPosition;
                     }
                 }
 
-                // The oldest slot is dropped before shifting. m_temp[0] may already be gone after
+                // The oldest slot is dropped before shifting. m_blocks[0] may already be gone after
                 // its own lifetime ran out.
-                if (m_temp[0])
-                    Destroy(m_temp[0].gameObject);
+                if (m_blocks[0])
+                    Destroy(m_blocks[0].gameObject);
 
-                for (int i = 0; i < m_temp.Length; i += 1)
+                for (int i = 0; i < m_blocks.Length; i += 1)
                 {
-                    if (i < m_temp.Length - 1)
+                    if (i < m_blocks.Length - 1)
                     {
-                        m_temp[i] = m_temp[i + 1];
+                        m_blocks[i] = m_blocks[i + 1];
                     }
                 }
 
                 // The newest block is always kept in the last slot.
-                m_temp[m_blocksCount - 1] = messageClone;
+                m_blocks[m_blocksCount - 1] = messageClone;
             }
             else
             {

@@ -27,9 +27,9 @@ namespace Privatro.Brivinia
         private IEnumerator Fade(float time)
         {
             // A lifetime of 5 waits 4.5 s, then fades for 0.5 s.
-            float m_shift = time - .5f;
+            float delay = time - .5f;
 
-            yield return new WaitForSeconds(m_shift);
+            yield return new WaitForSeconds(delay);
 
             text.CrossFadeAlpha(0f, .5f, true);
             m_background.CrossFadeAlpha(0f, .5f, true);

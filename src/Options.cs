@@ -88,18 +88,18 @@ namespace Privatro.Brivinia
         public bool enableMusic;
         public bool introductionTutorial;
 
-        public SaveData(bool m_showAds, bool m_signInToGooglePlay, string m_currentLanguage, bool m_animatedDialogues,string m_dialoguesAnimationSpeed, bool m_isSmoothing,  bool m_vibration, bool m_enableSFX, bool m_enableMusic, bool m_introductionTutorial)
+        public SaveData(bool showAds, bool signInToGooglePlay, string currentLanguage, bool animatedDialogues,string dialoguesAnimationSpeed, bool isSmoothing,  bool vibration, bool enableSFX, bool enableMusic, bool introductionTutorial)
         {
-            showAds = m_showAds;
-            signInToGooglePlay = m_signInToGooglePlay;
-            currentLanguage = m_currentLanguage;
-            animatedDialogues = m_animatedDialogues;
-            dialoguesAnimationSpeed = m_dialoguesAnimationSpeed;
-            isSmoothing = m_isSmoothing;
-            vibration = m_vibration;
-            enableSFX = m_enableSFX;
-            enableMusic = m_enableMusic;
-            introductionTutorial = m_introductionTutorial;
+            this.showAds = showAds;
+            this.signInToGooglePlay = signInToGooglePlay;
+            this.currentLanguage = currentLanguage;
+            this.animatedDialogues = animatedDialogues;
+            this.dialoguesAnimationSpeed = dialoguesAnimationSpeed;
+            this.isSmoothing = isSmoothing;
+            this.vibration = vibration;
+            this.enableSFX = enableSFX;
+            this.enableMusic = enableMusic;
+            this.introductionTutorial = introductionTutorial;
         }
 
         /// <summary>

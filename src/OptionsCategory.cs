@@ -41,13 +41,13 @@ namespace Privatro.Brivinia
 
             // Each line fills half the panel minus half the text and twice the offset: panel 600,
             // text 200, offset 10 gives 300 - 100 - 20 = 180 per line.
-            float offsetEnabled = (m_parentPanel.sizeDelta.x / 2) - (m_categoryText.preferredWidth / 2) - (m_offset * 2);
+            float lineWidth = (m_parentPanel.sizeDelta.x / 2) - (m_categoryText.preferredWidth / 2) - (m_offset * 2);
             
             m_leftLine.anchoredPosition =  new Vector2(m_offset, m_leftLine.anchoredPosition.y);
             m_rightLine.anchoredPosition = new Vector2(-m_offset, m_rightLine.anchoredPosition.y);
             
-            m_leftLine.sizeDelta = new Vector2(offsetEnabled, m_leftLine.sizeDelta.y);
-            m_rightLine.sizeDelta = new Vector2(offsetEnabled, m_rightLine.sizeDelta.y);
+            m_leftLine.sizeDelta = new Vector2(lineWidth, m_leftLine.sizeDelta.y);
+            m_rightLine.sizeDelta = new Vector2(lineWidth, m_rightLine.sizeDelta.y);
         }
 
         void OnDisable()
