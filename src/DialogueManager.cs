@@ -105,7 +105,7 @@ namespace Privatro.Brivinia
                     m_text.text = m_text.text + line[i];
 
                     // The pace of the episode title card in Interface.GetEpisodeGreeting.
-                    yield return new WaitForSeconds(0.033333335f);
+                    yield return new WaitForSeconds(1f / 30);
                 }
 
                 if (m_speaker != null) m_speaker.DisableSpeak();

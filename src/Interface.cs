@@ -108,7 +108,7 @@ namespace Privatro.Brivinia
 
                         // About 30 characters per second, so a 15-character name types in about
                         // 0.5 s.
-                        yield return new WaitForSeconds(0.033333335f);
+                        yield return new WaitForSeconds(1f / 30);
                     }
 
                     yield return new WaitForSeconds(2.5f);

@@ -61,11 +61,7 @@ namespace Privatro.Brivinia
                 {
                     // Each group loads on its own. A missing or invalid file just leaves that
                     // group out.
-                    Dictionary<string, string> temp = new Dictionary<string, string>();
-
-                    temp = JsonConvert.DeserializeObject<Dictionary<string, string>>(Resources.Load<TextAsset>($"Translations/{Options.Use.saveData.currentLanguage}/{file}").text);
-
-                    m_data.Add(file, temp);
+                    m_data.Add(file, JsonConvert.DeserializeObject<Dictionary<string, string>>(Resources.Load<TextAsset>($"Translations/{Options.Use.saveData.currentLanguage}/{file}").text));
                 }
                 catch { continue; }
             }

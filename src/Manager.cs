@@ -129,8 +129,8 @@ namespace Privatro.Brivinia
             locationTriggers = new List<LocationTrigger>();
             #endregion
 
-            PurchaseManager.OnPurchaseConsumable += new PurchaseManager.OnSuccessConsumable(PurchaseManager_OnPurchaseConsumable);
-            PurchaseManager.OnPurchaseNonConsumable += new PurchaseManager.OnSuccessNonConsumable(this.PurchaseManager_OnPurchaseNonConsumable);
+            PurchaseManager.OnPurchaseConsumable += PurchaseManager_OnPurchaseConsumable;
+            PurchaseManager.OnPurchaseNonConsumable += PurchaseManager_OnPurchaseNonConsumable;
 
             // Any bought donation product turns ads off. The purchase state may not be ready yet
             // at this point.
@@ -212,7 +212,6 @@ namespace Privatro.Brivinia
 
             MessageArray.messages.Add(new MessageArray.Message(Localization.Use.Translate("Messages", "Donation_Purchased"), 5f));
 
-            Options.Use.saveData.showAds = false;
             Options.Use.saveData.showAds = false;
             m_viewAdButton.SetActive(false);
         }

@@ -30,7 +30,7 @@ namespace Privatro.Brivinia
             m_options.gameObject.SetActive(show);
             m_optionsContent.anchoredPosition = Vector2.zero;
 
-            if (show) m_ricardo.SetAnimator("with_cigarette", value: true, ("with_cigarette"));
+            if (show) m_ricardo.SetAnimator("with_cigarette", value: true, "with_cigarette");
         }
         public void ShowDevelopersOptions(bool show)
         {
