@@ -85,14 +85,11 @@ namespace Privatro.Brivinia
             if(m_inertia)
             {
                 float inertiaValue = Mathf.Abs(m_scrollRect.velocity.x);
+                // Snapping waits until the list is let go and has slowed under the range.
                 if(inertiaValue < m_inertiaRange && !m_isScrolling)
                 {
                     m_scrollRect.inertia = false;
-                }
 
-                // Snapping waits until the list is let go and has slowed under the range.
-                if(!m_isScrolling && inertiaValue < m_inertiaRange)
-                {
                     m_position.x = Mathf.SmoothStep(m_rectTransform.anchoredPosition.x, m_episodesPosition[m_currentEpisodeID].x, m_speedOfBinding * Time.deltaTime);
                     // Only x of m_position is ever written, so each snap sets y to 0.
                     m_rectTransform.anchoredPosition = m_position;
